@@ -59,9 +59,10 @@ namespace GSMNet.Tests
 		[Fact]
 		public void Checks()
 		{
-			Assert.Equal(new[] { 0, 0, 0, 31 }, new[] { GSM.GM_SYS_CheckModemStatus(), GSM.GM_SYS_CheckCmdStatus(), GSM.GM_SYS_CheckReg(), GSM.GM_SYS_CheckSignal() });
+			int[] All() => new[] { GSM.GM_SYS_CheckModemStatus(), GSM.GM_SYS_CheckCmdStatus(), GSM.GM_SYS_CheckReg(), GSM.GM_SYS_CheckSignal() };
+			Assert.Equal(new[] { 0, 0, 0, 31 }, All());
 			GSM.GM_SYS_CloseModem(0);
-			Assert.Equal(new[] { -1, -1, -1, -1 }, new[] { GSM.GM_SYS_CheckModemStatus(), GSM.GM_SYS_CheckCmdStatus(), GSM.GM_SYS_CheckReg(), GSM.GM_SYS_CheckSignal() });
+			Assert.Equal(new[] { -1, -1, -1, -1 }, All());
 		}
 
 		[Fact]
