@@ -42,10 +42,10 @@ namespace GSMNet
 	internal struct SYSProfile
 	{
 		/// <summary>
-		/// Size must match the native SYSProfile layout; marshalling needs the array to be exactly
-		/// this length.
+		/// Size must match the native SYSProfile layout: up to eight PIN digits and a terminating
+		/// zero; marshalling needs the array to be exactly this length.
 		/// </summary>
-		[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 5)]
+		[System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 9)]
 		public byte[] PINCode;
 		public int modemPort;
 		public int hardware;
@@ -130,9 +130,9 @@ namespace GSMNet
 			int nRet;
 			SYSProfile sys;
 			sys = new SYSProfile();
-			// Five bytes hold at most four PIN digits plus a terminating zero; a longer PIN makes
+			// Nine bytes hold a 4- or 8-digit PIN plus a terminating zero; a longer PIN makes
 			// Array.Copy throw.
-			sys.PINCode = new byte[5];
+			sys.PINCode = new byte[9];
 			byte[] pin = Encoding.Default.GetBytes(PinNum);
 			// A null PinNum throws in GetBytes before the native call is made.
 			Array.Copy(pin, 0, sys.PINCode, 0, pin.Length);
@@ -254,11 +254,10 @@ namespace GSMNet
 					strMsg.msg = strMsg.msg.Substring(0, 160);
 				}
 				msgInfo = Encoding.Default.GetBytes(strMsg.msg);
-				// Copies strMsg.msg.Length bytes, not msgInfo.Length, so this assumes one byte per
-				// char in the default encoding; a char that encodes to more bytes makes the copy
-				// short or throws.
-				Array.Copy(msgInfo, 0, sendMsg.msg, 0, strMsg.msg.Length);
-				sendMsg.dataLen = (byte)strMsg.msg.Length;
+				// A char may encode to more than one byte, so the bytes are counted, at most 160.
+				int byteCount = Math.Min(msgInfo.Length, Msg_Len - 1);
+				Array.Copy(msgInfo, 0, sendMsg.msg, 0, byteCount);
+				sendMsg.dataLen = (byte)byteCount;
 			}
 			nRet = GM_SMS_SendMsg1(sendMsg);
 
@@ -306,7 +305,7 @@ namespace GSMNet
 					strMsg.mode = GSM.GSM_7BIT;
 					// Always decodes the full 160 bytes and relies on trailing zeros being
 					// trimmed; dataLen is not used here.
-					strMsg.msg = System.Text.Encoding.ASCII.GetString(recMsg.msg, 0, 160).Trim(new char[] { '\0' });
+					strMsg.msg = System.Text.Encoding.Default.GetString(recMsg.msg, 0, 160).Trim(new char[] { '\0' });
 				}
 				return 1;
 			}

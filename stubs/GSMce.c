@@ -16,7 +16,7 @@
 
 typedef struct
 {
-	char PINCode[5];
+	char PINCode[9];
 	int modemPort;
 	int hardware;
 } SYSProfile;

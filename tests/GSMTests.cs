@@ -50,6 +50,7 @@ namespace GSMNet.Tests
 		public void OpenAndClose()
 		{
 			Assert.Equal(GSM.GM_NOERROR, GSM.GM_SYS_InitModem("1234", 3));
+			Assert.Equal(GSM.GM_NOERROR, GSM.GM_SYS_InitModem("12345678", 3));
 			Assert.Equal(GSM.GM_INITERROR, GSM.GM_SYS_InitModem("1234", 0));
 			Assert.Equal(GSM.GM_ERROR, GSM.GM_SYS_CloseModem(5));
 			Assert.Equal(GSM.GM_NOERROR, GSM.GM_SYS_CheckModemStatus());
