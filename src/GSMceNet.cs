@@ -93,9 +93,7 @@ namespace GSMNet
 			int version = GM_SYS_GetLibVersion1();
 			// High byte is the major number, low byte is printed as two hex digits; e.g. 0x0123
 			// gives "1.23".
-			string iVersion = (version >> 8) + "." + ((version & 0xff).ToString("X2"));
-
-			return iVersion;
+			return (version >> 8) + "." + ((version & 0xff).ToString("X2"));
 		}
 
 		//获取DLL编译日期
@@ -127,9 +125,7 @@ namespace GSMNet
 		/// GM_INITERROR--初始化失败</returns>
 		public static int GM_SYS_InitModem(string PinNum, int modem)
 		{
-			int nRet;
-			SYSProfile sys;
-			sys = new SYSProfile();
+			SYSProfile sys = new SYSProfile();
 			// Nine bytes hold a 4- or 8-digit PIN plus a terminating zero; a longer PIN makes
 			// Array.Copy throw.
 			sys.PINCode = new byte[9];
@@ -138,9 +134,7 @@ namespace GSMNet
 			Array.Copy(pin, 0, sys.PINCode, 0, pin.Length);
 			sys.modemPort = modem;
 
-			nRet = GM_SYS_InitModem1(sys);
-
-			return nRet;
+			return GM_SYS_InitModem1(sys);
 		}
 
 		//关闭Modem
@@ -218,11 +212,9 @@ namespace GSMNet
 			sendMsg.msg = new byte[Msg_Len];
 			sendMsg.time = new byte[Time_Len];
 
-			int nRet;
 			byte[] PhoneNum = Encoding.Default.GetBytes(strMsg.phoneNumber);
 			Array.Copy(PhoneNum, 0, sendMsg.phoneNumber, 0, PhoneNum.Length);
 
-			byte[] msgInfo;
 			if (strMsg.mode == GSM.GSM_UCS2)
 			{
 				sendMsg.mode = GSM.GSM_UCS2;
@@ -253,15 +245,13 @@ namespace GSMNet
 				{
 					strMsg.msg = strMsg.msg.Substring(0, 160);
 				}
-				msgInfo = Encoding.Default.GetBytes(strMsg.msg);
+				byte[] msgInfo = Encoding.Default.GetBytes(strMsg.msg);
 				// A char may encode to more than one byte, so the bytes are counted, at most 160.
 				int byteCount = Math.Min(msgInfo.Length, Msg_Len - 1);
 				Array.Copy(msgInfo, 0, sendMsg.msg, 0, byteCount);
 				sendMsg.dataLen = (byte)byteCount;
 			}
-			nRet = GM_SMS_SendMsg1(sendMsg);
-
-			return nRet;
+			return GM_SMS_SendMsg1(sendMsg);
 		}
 
 		///读取SIM 卡中短消息
@@ -274,15 +264,13 @@ namespace GSMNet
 		/// <returns>成功读取返回1，否则返回0</returns>
 		public static int GM_SMS_GetNewMsg(ref Encode_Msg strMsg)
 		{
-			int result = 0;
 			char[] recTmp = new char[80];
 			recMsg.phoneNumber = new byte[Phone_Len];
 			recMsg.msg = new byte[Msg_Len];
 			recMsg.time = new byte[Time_Len];
 			// recMsg is static and reused, so concurrent calls share one buffer; this is why the
 			// method is single-threaded only.
-			result = GM_SMS_GetNewMsg1(ref recMsg);
-			if (result != 0)
+			if (GM_SMS_GetNewMsg1(ref recMsg) != 0)
 			{
 				strMsg.phoneNumber = Encoding.Default.GetString(recMsg.phoneNumber, 0, Phone_Len).Trim(new char[] { '\0' });
 				strMsg.time = Encoding.Default.GetString(recMsg.time, 0, Time_Len).Trim(new char[] { '\0' });
